@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Configuration;
-using Telerik.AppStateProvider;
 using Telerik.Framework.Settings;
 using Telerik.Security;
 using Telerik.Search.Configuration;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Configuration.Provider;
-using Telerik.Framework.Schema;
 using Telerik.Security;
 using Telerik.Utilities;
 

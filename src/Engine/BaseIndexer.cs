@@ -7,7 +7,6 @@ using Telerik.Lucene.Net.Documents;
 using Telerik.Lucene.Net.Index;
 using Telerik.Lucene.Net.QueryParsers;
 using Telerik.Lucene.Net.Search;
-using Telerik.Lucene.Net.Store;
 
 namespace Telerik.Search.Engine
 {

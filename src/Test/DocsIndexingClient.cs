@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using System.Web;
-using Telerik.Framework.Configuration;
 using System.Collections;
 using Telerik.Framework.Search;
 

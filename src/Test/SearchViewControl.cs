@@ -2,18 +2,10 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using Telerik.Security;
-using Telerik.Xml;
 using Telerik.Web;
-using Telerik.Web.UI;
 using Telerik.Cms.Web.UI;
-using Telerik.Cms.Web.UI.Grid;
-using Telerik.Cms.Engine;
-using Telerik.Framework.Data;
 using Telerik.Framework;
-using Telerik.Framework.Web.Data;
-using Telerik.Framework.Collections.Internal;
 using Telerik.Framework.Web;
-using Telerik.Framework.Security;
 using Telerik.Personalization;
 using Telerik.Framework.Search;
 

@@ -1,20 +1,9 @@
 using System.Collections.Generic;
 using Telerik.Framework;
-using Telerik.Framework.Globalization;
-using Telerik.Framework.Modules;
 using Telerik.Framework.Web;
-using Telerik.Framework.Data;
+using Telerik.Web;
 using Telerik.Utilities;
-using Telerik.Framework.Logging;
-using Telerik.Framework.Management;
-using Telerik.Framework.Globalization.Cultures;
-using Telerik.Framework.Web.Security;
-using Telerik.Framework.Security;
-using Telerik.Framework.Security.Principals;
-using Telerik.Framework.Security.Managment;
 using Telerik.Personalization;
-using Telerik.Framework.Configuration;
-using Telerik.Framework.DomainServices;
 using Telerik.Framework.Search;
 
 namespace Telerik.Search.Test

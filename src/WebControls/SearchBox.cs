@@ -10,7 +10,6 @@ using Telerik.Framework.Web.Design;
 using Telerik.Web;
 using Telerik.Cms.Web.UI;
 using System.Web;
-using Telerik.Framework.Timers;
 using Telerik.Search.Common;
 using Telerik.Search.Resources;
 
