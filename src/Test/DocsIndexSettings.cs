@@ -121,6 +121,7 @@ namespace Telerik.Search.Test
             {
                 HtmlGenericControl fieldSet = new HtmlGenericControl("fieldset");
                 indexDocs = new CheckBox();
+                indexDocs.ID = "indexDocs";
                 indexDocs.Text = "Index Documents: ";
                 fieldSet.Controls.Add(indexDocs);
 

@@ -138,7 +138,7 @@ namespace Telerik.Search.Test
 
         public IIndexerInfo[] GetContentToIndex()
         {
-            throw new NotSupportedException();
+            return null;
         }
 
         private bool indexDocs;
