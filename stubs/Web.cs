@@ -36,6 +36,29 @@ namespace Telerik.Web
     public abstract class ControlPanelBase : CompositeControl
     {
         public virtual string Title { get; set; }
+
+        /// <summary>
+        /// A panel's screens come and go within one page. .NET 4 stops saving the control state of
+        /// a control that leaves the tree and Mono does not, so it is done here: otherwise a screen
+        /// built again later would get the state of the one removed.
+        /// </summary>
+        protected override void RemovedControl(Control control)
+        {
+            base.RemovedControl(control);
+            if (this.Page != null)
+                StopControlState(this.Page, control);
+        }
+
+        private static void StopControlState(Page page, Control control)
+        {
+            if (page.RequiresControlState(control))
+                page.UnregisterRequiresControlState(control);
+            if (control.HasControls())
+            {
+                foreach (Control child in control.Controls)
+                    StopControlState(page, child);
+            }
+        }
     }
 
     public interface IUrlService
@@ -91,8 +114,8 @@ namespace Telerik.Cms.Web.UI
     }
 
     /// <summary>
-    /// Naming container for a control's template; finds the template's controls by ID anywhere
-    /// below it (a template loaded from .ascx sits inside a user control).
+    /// Naming container for a control's template; finds the template's controls by ID below it,
+    /// through the user control that holds a template loaded from .ascx.
     /// </summary>
     public class GenericContainer<T> : Control, INamingContainer where T : Control
     {
@@ -127,6 +150,10 @@ namespace Telerik.Cms.Web.UI
             {
                 if (child.ID == id && type.IsInstanceOfType(child))
                     return child;
+                // Another control's naming container is its own business (a composite control
+                // would build its children too early); a user control only holds a template.
+                if (child is INamingContainer && !(child is UserControl))
+                    continue;
                 Control found = Find(child, type, id);
                 if (found != null)
                     return found;
@@ -151,8 +178,26 @@ namespace Telerik.Cms.Web.UI
             HttpContext context = HttpContext.Current;
             Page page = context == null ? null : context.Handler as Page;
             if (page != null && !string.IsNullOrEmpty(path) && File.Exists(context.Server.MapPath(path)))
-                return page.LoadTemplate(path);
+                return new UserControlTemplate(page, path);
             return new T();
+        }
+
+        /// <summary>Puts the user control at path into the container, its controls built.</summary>
+        private class UserControlTemplate : ITemplate
+        {
+            private readonly Page page;
+            private readonly string path;
+
+            public UserControlTemplate(Page page, string path)
+            {
+                this.page = page;
+                this.path = path;
+            }
+
+            public void InstantiateIn(Control container)
+            {
+                container.Controls.Add(this.page.LoadControl(this.path));
+            }
         }
     }
 
