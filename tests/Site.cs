@@ -58,6 +58,8 @@ namespace Telerik.Search.Tests
         {
             string path = Path.Combine(this.Root, "web.config");
             File.WriteAllText(path, edit(File.ReadAllText(path)));
+            // Mono's FastCGI server hangs when a request comes while the application restarts.
+            Thread.Sleep(3000);
             this.WaitUntilUp();
         }
 
