@@ -74,6 +74,10 @@ namespace Telerik.Search.Tests
             Assert.DoesNotContain("Compost", panel.Indexes);
             Assert.False(Directory.Exists(folder));
             Assert.DoesNotContain("Compost", File.ReadAllText(Path.Combine(this.site.Root, "App_Data", "SearchIndexes.xml")));
+
+            // The name is free again.
+            panel.Create("Compost", new[] { "Pages" });
+            Assert.Contains("Compost", panel.Indexes);
         }
     }
 }

@@ -759,6 +759,9 @@ namespace Telerik.Search.WebControls.Admin
                         // index name.
                         this.dataManager.DeleteService(info);
                         DeleteServiceHolder(info.Name);
+                        IndexingManager manager = ServiceHost.GetService<IndexingManager>();
+                        if (manager != null)
+                            manager.Initialize();
                         this.DisplayMode = DisplayModes.MainScreen;
                         break;
                     }
