@@ -115,16 +115,7 @@ namespace Telerik.Search
 
         public override void DeleteService(Guid id)
         {
-            lock (sync)
-            {
-                XDocument document = this.Load();
-                XElement element = FindService(document, id);
-                if (element != null)
-                {
-                    element.Remove();
-                    this.Save(document);
-                }
-            }
+            this.Remove(document => FindService(document, id));
         }
 
         public override void DeleteService(IIndexingServiceInfo service)
@@ -215,16 +206,7 @@ namespace Telerik.Search
 
         public override void DeleteClient(Guid id)
         {
-            lock (sync)
-            {
-                XDocument document = this.Load();
-                XElement element = FindClient(document, id);
-                if (element != null)
-                {
-                    element.Remove();
-                    this.Save(document);
-                }
-            }
+            this.Remove(document => FindClient(document, id));
         }
 
         public override void DeleteClient(IServiceClientInfo client)
@@ -273,6 +255,20 @@ namespace Telerik.Search
             {
                 string path = this.FilePath;
                 return File.Exists(path) ? XDocument.Load(path) : new XDocument(new XElement("search"));
+            }
+        }
+
+        private void Remove(Func<XDocument, XElement> find)
+        {
+            lock (sync)
+            {
+                XDocument document = this.Load();
+                XElement element = find(document);
+                if (element != null)
+                {
+                    element.Remove();
+                    this.Save(document);
+                }
             }
         }
 
