@@ -257,7 +257,8 @@ namespace Telerik.Lucene.Net.Index
             return new TermEnum(AllTerms(this.Reader));
         }
 
-        private static IEnumerable<string> AllTerms(LI.IndexReader reader)
+        /// <summary>One step for each term; the terms themselves are not decoded.</summary>
+        private static IEnumerable<LI.TermsEnum> AllTerms(LI.IndexReader reader)
         {
             LI.Fields fields = LI.MultiFields.GetFields(reader);
             if (fields == null)
@@ -269,7 +270,7 @@ namespace Telerik.Lucene.Net.Index
                     continue;
                 LI.TermsEnum e = terms.GetEnumerator();
                 while (e.MoveNext())
-                    yield return field + ":" + e.Term.Utf8ToString();
+                    yield return e;
             }
         }
 
@@ -306,9 +307,9 @@ namespace Telerik.Lucene.Net.Index
 
     public class TermEnum
     {
-        private readonly IEnumerator<string> terms;
+        private readonly IEnumerator<LI.TermsEnum> terms;
 
-        internal TermEnum(IEnumerable<string> terms)
+        internal TermEnum(IEnumerable<LI.TermsEnum> terms)
         {
             this.terms = terms.GetEnumerator();
         }
