@@ -58,15 +58,15 @@ namespace Telerik.Search.Engine
                     // The lock file sits in the parent of the index directory.
                     string lockFileName = PathUtil.GetIndexPhysicalPath(provider) + "\\..\\syncFile.sync";
 
-                    // A lock file that exists while this process holds no stream is treated as
-                    // left over from a dead holder.
+                    // A lock file that exists while this process holds no stream, and that no other
+                    // application holds open, is treated as left over from a dead holder.
                     if (!File.Exists(lockFileName) && LockStream == null)
                     {
                         LockStream = new FileStream(PathUtil.GetIndexPhysicalPath(provider) + "\\..\\syncFile.sync", FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
                         return;
                     }
 
-                    if (LockStream == null)
+                    if (LockStream == null && !IsHeld(lockFileName))
                     {
                         // In that case the index files are deleted and the lock is cleared, and
                         // the next attempt recreates the lock.
@@ -106,6 +106,32 @@ namespace Telerik.Search.Engine
             }
         }
 
+        /// <summary>
+        /// The lock file is in use while this process holds its stream, or while another holder
+        /// keeps it open, so that it cannot be opened for exclusive use; a file already removed
+        /// counts as in use too, and the caller tries again. Checked under Release's lock, so a
+        /// release in progress is not taken for a dead holder.
+        /// </summary>
+        private static bool IsHeld(string lockFileName)
+        {
+            lock (ObjSyncRelease)
+            {
+                if (LockStream != null)
+                    return true;
+                try
+                {
+                    using (new FileStream(lockFileName, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+                    {
+                        return false;
+                    }
+                }
+                catch (IOException)
+                {
+                    return true;
+                }
+            }
+        }
+
         public static void Release(string provider)
         {
             try
@@ -131,8 +157,8 @@ namespace Telerik.Search.Engine
         }
 
         private static FileStream lockStream = null;
-        private static object objSyncLock;
-        private static object objSyncRelease;
+        private static object objSyncLock = new object();
+        private static object objSyncRelease = new object();
 
     }
 }
