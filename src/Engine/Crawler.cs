@@ -72,14 +72,27 @@ namespace Telerik.Search.Engine
             lock (syncLock)
             {
                 Dictionary<string, BaseIndexer> indexers = new Dictionary<string, BaseIndexer>();
-                if (urls != null)
+                try
                 {
-                    SpiderURLs(provider, urls, appendToIndex, indexers);
-                }
+                    if (urls != null)
+                    {
+                        SpiderURLs(provider, urls, appendToIndex, indexers);
+                    }
 
-                if (data != null)
+                    if (data != null)
+                    {
+                        IndexContent(provider, data, appendToIndex, indexers);
+                    }
+                }
+                catch
                 {
-                    IndexContent(provider, data, appendToIndex, indexers);
+                    // A run that fails still closes the indexers it opened, so their writers are
+                    // released.
+                    foreach (var item in indexers.Values)
+                    {
+                        item.Close();
+                    }
+                    throw;
                 }
 
                 if (indexers.Values.Count > 0)

@@ -197,9 +197,14 @@ namespace Telerik.Search.Engine
                 string physPath = System.Web.HttpContext.Current.Server.MapPath(PathUtil.GetIndexVirtualPath(provider));
                 BaseIndexer indexer = new BaseIndexer(physPath, provider, true);
 
-                indexer.RemoveFromIndex(relativeUrls);
-
-                indexer.Close();
+                try
+                {
+                    indexer.RemoveFromIndex(relativeUrls);
+                }
+                finally
+                {
+                    indexer.Close();
+                }
             }
             finally
             {
@@ -224,9 +229,14 @@ namespace Telerik.Search.Engine
 
                 var physPath = System.Web.HttpContext.Current.Server.MapPath(PathUtil.GetIndexVirtualPath(provider));
                 var indexer = new BaseIndexer(physPath, provider, true);
-                indexer.RemoveFromIndex(documentIds);
-
-                indexer.Close();
+                try
+                {
+                    indexer.RemoveFromIndex(documentIds);
+                }
+                finally
+                {
+                    indexer.Close();
+                }
             }
             finally
             {
