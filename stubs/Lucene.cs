@@ -318,6 +318,11 @@ namespace Telerik.Lucene.Net.Index
         {
             return this.terms.MoveNext();
         }
+
+        public void Close()
+        {
+            this.terms.Dispose();
+        }
     }
 }
 

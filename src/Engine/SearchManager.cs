@@ -39,20 +39,27 @@ namespace Telerik.Search.Engine
             SearchManager.EnsureDirectoriesExist(Provider);
             IndexingStatistics statisitcs = new IndexingStatistics();
             IndexReader reader = IndexReader.Open(PathUtil.GetIndexPhysicalPath(Provider));
-            TermEnum terms = reader.Terms();
-            while (terms.Next())
+            try
             {
-                // Every distinct term across all fields is counted, so the cost grows with the
-                // size of the index.
-                statisitcs.IndexedTermsCount++;
+                TermEnum terms = reader.Terms();
+                while (terms.Next())
+                {
+                    // Every distinct term across all fields is counted, so the cost grows with the
+                    // size of the index.
+                    statisitcs.IndexedTermsCount++;
+                }
+                terms.Close();
+                // LastModified returns a tick count, so it is wrapped in a DateTime rather than read
+                // as a timestamp.
+                statisitcs.LastIndexedDate = new DateTime(IndexReader.LastModified(PathUtil.GetIndexPhysicalPath(Provider)));
+                // MaxDoc includes deleted documents that have not been merged away yet, so this count
+                // can exceed the live document count.
+                statisitcs.SpideredPagesCount = reader.MaxDoc();
             }
-            // LastModified returns a tick count, so it is wrapped in a DateTime rather than read
-            // as a timestamp.
-            statisitcs.LastIndexedDate = new DateTime(IndexReader.LastModified(PathUtil.GetIndexPhysicalPath(Provider)));
-            // MaxDoc includes deleted documents that have not been merged away yet, so this count
-            // can exceed the live document count.
-            statisitcs.SpideredPagesCount = reader.MaxDoc();
-            reader.Close();
+            finally
+            {
+                reader.Close();
+            }
             return statisitcs;
         }
 
@@ -116,108 +123,114 @@ namespace Telerik.Search.Engine
 
             string indexPath = PathUtil.GetIndexPhysicalPath(indexName);
             Telerik.Lucene.Net.Search.IndexSearcher searcher = new Telerik.Lucene.Net.Search.IndexSearcher(indexPath);
-            // Terms are combined with AND by default, and only the exact mode string "AnyWord"
-            // switches to OR.
-            Telerik.Lucene.Net.QueryParsers.QueryParser.Operator modeValue = Telerik.Lucene.Net.QueryParsers.QueryParser.AND_OPERATOR;
-            MultiFieldQueryParser parser = new MultiFieldQueryParser(searchFields, new StandardAnalyzer());
-            if (!string.IsNullOrEmpty(mode))
+            try
             {
-                if (mode == "AnyWord")
+                // Terms are combined with AND by default, and only the exact mode string "AnyWord"
+                // switches to OR.
+                Telerik.Lucene.Net.QueryParsers.QueryParser.Operator modeValue = Telerik.Lucene.Net.QueryParsers.QueryParser.AND_OPERATOR;
+                MultiFieldQueryParser parser = new MultiFieldQueryParser(searchFields, new StandardAnalyzer());
+                if (!string.IsNullOrEmpty(mode))
                 {
-                    modeValue = QueryParser.OR_OPERATOR;
-                }
-            }
-            parser.SetDefaultOperator(modeValue);
-
-            if (escapeChars)
-            {
-                // Escaping makes operator characters match as literal text, so user input cannot
-                // fail to parse as query syntax.
-                searchQuery = QueryParser.Escape(searchQuery);
-            }
-            // The query is rewritten against the searcher so that prefix and wildcard terms expand
-            // into concrete terms the highlighter can score.
-            Query searchedQuery = searcher.Rewrite(parser.Parse(searchQuery));
-            Highlighter highlighter = new Highlighter(new QueryScorer(searchedQuery));
-
-            Hits hits = searcher.Search(searchedQuery);
-            totalItems = hits.Length();
-            // Converts max into an exclusive end position. For example, with startIndex 10, max 10
-            // and 25 hits, the end becomes 20; with 15 hits, the end becomes 15.
-            if (max == 0)
-            {
-                max = totalItems;
-            }
-            else if (startIndex + max > totalItems)
-            {
-                // When the requested page runs past the last hit, the end is clamped to the total.
-                max = totalItems;
-            }
-            else
-            {
-                max = startIndex + max;
-            }
-
-            for (int i = startIndex; i < max; i++)
-            {
-                Document doc = hits.Doc(i);
-                ResultItem resultItem = new ResultItem();
-                resultItem.Title = doc.Get("title");
-                resultItem.Url = ResolveUrl(doc.Get("path"));
-                resultItem.Score = hits.Score(i);
-
-                #region Snippet
-
-                StringBuilder snippetText = new StringBuilder();
-                bool lastHasSeparator = false;
-                for (int j = 0; j < searchFields.Length; j++)
-                {
-                    var fieldName = searchFields[j];
-                    // Title, path, keywords and description are left out of the snippet, so only
-                    // body-like fields are highlighted.
-                    if (fieldName.ToLower() != "title" && fieldName.ToLower() != "path" && fieldName.ToLower() != "keywords" && fieldName.ToLower() != "description")
+                    if (mode == "AnyWord")
                     {
-                        string[] fieldValues = doc.GetValues(fieldName);
-                        if (fieldValues != null && fieldValues.Length > 0)
+                        modeValue = QueryParser.OR_OPERATOR;
+                    }
+                }
+                parser.SetDefaultOperator(modeValue);
+
+                if (escapeChars)
+                {
+                    // Escaping makes operator characters match as literal text, so user input cannot
+                    // fail to parse as query syntax.
+                    searchQuery = QueryParser.Escape(searchQuery);
+                }
+                // The query is rewritten against the searcher so that prefix and wildcard terms expand
+                // into concrete terms the highlighter can score.
+                Query searchedQuery = searcher.Rewrite(parser.Parse(searchQuery));
+                Highlighter highlighter = new Highlighter(new QueryScorer(searchedQuery));
+
+                Hits hits = searcher.Search(searchedQuery);
+                totalItems = hits.Length();
+                // Converts max into an exclusive end position. For example, with startIndex 10, max 10
+                // and 25 hits, the end becomes 20; with 15 hits, the end becomes 15.
+                if (max == 0)
+                {
+                    max = totalItems;
+                }
+                else if (startIndex + max > totalItems)
+                {
+                    // When the requested page runs past the last hit, the end is clamped to the total.
+                    max = totalItems;
+                }
+                else
+                {
+                    max = startIndex + max;
+                }
+
+                for (int i = startIndex; i < max; i++)
+                {
+                    Document doc = hits.Doc(i);
+                    ResultItem resultItem = new ResultItem();
+                    resultItem.Title = doc.Get("title");
+                    resultItem.Url = ResolveUrl(doc.Get("path"));
+                    resultItem.Score = hits.Score(i);
+
+                    #region Snippet
+
+                    StringBuilder snippetText = new StringBuilder();
+                    bool lastHasSeparator = false;
+                    for (int j = 0; j < searchFields.Length; j++)
+                    {
+                        var fieldName = searchFields[j];
+                        // Title, path, keywords and description are left out of the snippet, so only
+                        // body-like fields are highlighted.
+                        if (fieldName.ToLower() != "title" && fieldName.ToLower() != "path" && fieldName.ToLower() != "keywords" && fieldName.ToLower() != "description")
                         {
-                            for (int y = 0; y < fieldValues.Length; y++)
+                            string[] fieldValues = doc.GetValues(fieldName);
+                            if (fieldValues != null && fieldValues.Length > 0)
                             {
-                                if (fieldValues[y].Length > 0)
+                                for (int y = 0; y < fieldValues.Length; y++)
                                 {
-                                    snippetText.Append(fieldValues[y]);
-                                    lastHasSeparator = false;
-                                    if (y < fieldValues.Length - 1)
+                                    if (fieldValues[y].Length > 0)
                                     {
-                                        snippetText.AppendLine(SEARCH_RESULTS_SEPARATOR);
-                                        lastHasSeparator = true;
+                                        snippetText.Append(fieldValues[y]);
+                                        lastHasSeparator = false;
+                                        if (y < fieldValues.Length - 1)
+                                        {
+                                            snippetText.AppendLine(SEARCH_RESULTS_SEPARATOR);
+                                            lastHasSeparator = true;
+                                        }
                                     }
                                 }
                             }
-                        }
-                        // A separator is added between fields but not after the last one, and
-                        // never twice in a row.
-                        if (j < searchFields.Length - 1 && !lastHasSeparator)
-                        {
-                            snippetText.AppendLine(SEARCH_RESULTS_SEPARATOR);
-                            lastHasSeparator = true;
+                            // A separator is added between fields but not after the last one, and
+                            // never twice in a row.
+                            if (j < searchFields.Length - 1 && !lastHasSeparator)
+                            {
+                                snippetText.AppendLine(SEARCH_RESULTS_SEPARATOR);
+                                lastHasSeparator = true;
+                            }
                         }
                     }
+
+                    // The snippet text is analysed as if it belonged to the first configured field,
+                    // with at most 5 fragments. This indexes searchFields[0], so it requires at least
+                    // one configured field.
+                    string[] bestFragments = highlighter.GetBestFragments(new StandardAnalyzer(), searchFields[0], snippetText.ToString(), 5);
+                    resultItem.Snippet = string.Join(SEARCH_RESULTS_SEPARATOR, bestFragments);
+                    // Trailing dots and spaces are trimmed so that the single separator appended next
+                    // is not doubled.
+                    resultItem.Snippet = resultItem.Snippet.TrimEnd(' ', '.');
+                    resultItem.Snippet += SEARCH_RESULTS_SEPARATOR;
+
+                    #endregion
+                    results.Add(resultItem);
                 }
-
-                // The snippet text is analysed as if it belonged to the first configured field,
-                // with at most 5 fragments. This indexes searchFields[0], so it requires at least
-                // one configured field.
-                string[] bestFragments = highlighter.GetBestFragments(new StandardAnalyzer(), searchFields[0], snippetText.ToString(), 5);
-                resultItem.Snippet = string.Join(SEARCH_RESULTS_SEPARATOR, bestFragments);
-                // Trailing dots and spaces are trimmed so that the single separator appended next
-                // is not doubled.
-                resultItem.Snippet = resultItem.Snippet.TrimEnd(' ', '.');
-                resultItem.Snippet += SEARCH_RESULTS_SEPARATOR;
-
-                #endregion
-                results.Add(resultItem);
             }
-            searcher.Close();
+            finally
+            {
+                searcher.Close();
+            }
             return results;
         }
 
@@ -242,7 +255,7 @@ namespace Telerik.Search.Engine
         /// Field names are cached per provider for the lifetime of the process, until ClearCache is
         /// called.
         /// </summary>
-        static Dictionary<string, string[]> idxFlds = new Dictionary<string, string[]>();
+        static System.Collections.Concurrent.ConcurrentDictionary<string, string[]> idxFlds = new System.Collections.Concurrent.ConcurrentDictionary<string, string[]>();
 
         internal void ClearCache()
         {
@@ -274,9 +287,11 @@ namespace Telerik.Search.Engine
                             }
                         }
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        string message = ex.Message;
+                        // A field list that cannot be read fails the search, rather than leaving
+                        // its fields out.
+                        throw;
                     }
                     finally
                     {
@@ -290,7 +305,7 @@ namespace Telerik.Search.Engine
                 // An empty result is not cached, so configuration is read again on the next call.
                 if (names.Count > 0)
                 {
-                    idxFlds.Add(provider, fields);
+                    idxFlds[provider] = fields;
                 }
             }
             return fields;
