@@ -215,6 +215,12 @@ namespace Telerik.Search.Engine
                 }
             }
 
+            // Captures still open when the document ends keep the text gathered so far.
+            while (stack.Count > 0)
+            {
+                this.AddDocumentField(stack.Pop(), fields);
+            }
+
             // Added even when empty, and again after any "content" entry from the field list,
             // because this method always writes contentKey.
             this.AddDocumentField(tmp.ToString(), fields);
