@@ -431,23 +431,35 @@ namespace Telerik.Search.WebControls.Admin
         }
 
         /// <summary>
-        /// Settings typed into temporary rows are copied into tempClientControls before the
-        /// rebuild, or RecreateChildControls would reset them to their initial values.
+        /// Settings typed into temporary rows are copied into tempClientControls, and those typed
+        /// into saved rows into their sources in ServiceInfo, before the rebuild, or
+        /// RecreateChildControls would reset them to their initial values.
         /// </summary>
         void RemoveButton_Command(object sender, CommandEventArgs e)
         {
             int ix = 0;
             foreach (ItemsContainer container in layoutContainer.SourcesHolder.Controls)
             {
+                // The settings control is taken to be the first child of the holder, as
+                // AddSourceControl adds it.
+                ISettingsControl control = (ISettingsControl)container.SettingsHolder.Controls[0];
                 // Length 36 marks a saved source (GUID string); every other row is taken to be
                 // "tempN". The ix-th temporary row matches list entry ix because
                 // CreateChildControls adds them in list order.
                 if (container.ID.Length != 36)
                 {
-                    // The settings control is taken to be the first child of the holder, as
-                    // AddSourceControl adds it.
-                    ISettingsControl control = (ISettingsControl)container.SettingsHolder.Controls[0];
                     tempClientControls[ix++][2] = control.GetSettings();
+                }
+                else
+                {
+                    foreach (IServiceClientInfo info in service.ServiceClients)
+                    {
+                        if (info.ID == new Guid(container.ID.Replace("_", "-")))
+                        {
+                            foreach (KeyValuePair<string, string> pair in control.GetSettings())
+                                info.Settings[pair.Key] = pair.Value;
+                        }
+                    }
                 }
             }
 
