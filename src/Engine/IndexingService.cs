@@ -47,10 +47,10 @@ namespace Telerik.Search.Engine
 
             foreach (IIndexingServiceClient client in clients)
             {
-                // A client that returns null makes AddRange throw; GetContentToIndex skips null
-                // results instead.
+                // A client that returns null has no URLs, as GetContentToIndex skips null results.
                 string[] u = client.GetUrlsToIndex();
-                urls.AddRange(u);
+                if (u != null)
+                    urls.AddRange(u);
             }
 
             return urls.ToArray();

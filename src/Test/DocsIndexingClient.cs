@@ -64,7 +64,7 @@ namespace Telerik.Search.Test
             }
             set
             {
-                this.ClientType = value;
+                throw new Exception("The method or operation is not implemented.");
             }
         }
 

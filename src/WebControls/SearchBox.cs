@@ -214,13 +214,12 @@ namespace Telerik.Search.WebControls
                 }
                 Page.ClientScript.RegisterClientScriptResource(type, "Telerik.Search.Resources.Search.js");
 
-                // Values are inserted inside single quotes without escaping, so a URL or catalogue
-                // name that contains a quote ends the string early.
+                // The URL and the catalogue name are escaped for the script's single-quoted strings.
                 string searchBoxCall = "SearchBox.Create('{0}', '{1}', '{2}', '{3}', '{4}');";
                 searchBoxCall = string.Format(searchBoxCall,
-                    resultsUrl,
+                    HttpUtility.JavaScriptStringEncode(resultsUrl),
                     WordsMode.ToString(),
-                    IndexCatalogue,
+                    HttpUtility.JavaScriptStringEncode(IndexCatalogue),
                     queryTextId,
                     searchButtonId);
                 

@@ -741,10 +741,16 @@ namespace Telerik.Search.WebControls.Admin
                         // Indexing runs synchronously in the request, so the script timeout is
                         // raised to 4800 seconds for the duration of the run.
                         this.Context.Server.ScriptTimeout = 4800;
-                        service.Index(false);
-                        this.Context.Server.ScriptTimeout = timeout;
+                        try
+                        {
+                            service.Index(false);
+                        }
+                        finally
+                        {
+                            this.Context.Server.ScriptTimeout = timeout;
+                            service.DisposeService();
+                        }
                         this.DisplayMode = DisplayModes.MainScreen;
-                        service.DisposeService();
                         break;
                     }
                 case "Edit":
