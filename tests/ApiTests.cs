@@ -16,7 +16,8 @@ namespace Telerik.Search.Tests
         public ApiTests(Site site)
         {
             this.site = site;
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Site", "Api.aspx"), Path.Combine(site.Root, "Api.aspx"), true);
+            foreach (string page in new[] { "Api.aspx", "Panels.aspx" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Site", page), Path.Combine(site.Root, page), true);
         }
 
         private string[] Call(string query)
@@ -54,6 +55,28 @@ namespace Telerik.Search.Tests
         }
 
         [Fact]
+        public void ARunThatFailsKeepsWhatItIndexedAndLaterRunsAreSaved()
+        {
+            Assert.Throws<System.Net.WebException>(() => this.Call("do=content&index=failing" + Notes("~/f1.aspx|seedling one|" + One, "|seedling two|" + Two)));
+            this.Call("do=content&index=failing" + Notes("~/f3.aspx|seedling three|" + Guid.NewGuid()));
+            Assert.Equal(new[] { "/f1.aspx", "/f3.aspx" }, this.Found("failing", "seedling").OrderBy(u => u));
+        }
+
+        [Fact]
+        public void AServiceWhoseClientHasNoUrlsIndexesNothing()
+        {
+            Assert.Equal("words 0 pages 0", this.Call("do=service&index=quiet")[0]);
+        }
+
+        [Fact]
+        public void IndexingWaitsForALockThatAnotherApplicationHolds()
+        {
+            this.Call("do=content&index=held" + Notes("~/h1.aspx|seedling one|" + One));
+            this.Call("do=hold&index=held" + Notes("~/h2.aspx|seedling two|" + Two));
+            Assert.Equal(new[] { "/h1.aspx", "/h2.aspx" }, this.Found("held", "seedling").OrderBy(u => u));
+        }
+
+        [Fact]
         public void DeleteDocumentsByUrlsAndByIds()
         {
             this.Call("do=urls&index=deletions&append=false" + this.Urls("Default.aspx", "About.aspx"));
@@ -83,6 +106,14 @@ namespace Telerik.Search.Tests
         }
 
         [Fact]
+        public void AFieldStillOpenWhenThePageEndsKeepsItsText()
+        {
+            this.Call("do=fields&index=panels&name=panel&tag=div&weight=1");
+            this.Call("do=urls&index=panels&append=false" + this.Urls("Panels.aspx"));
+            Assert.Equal("total 1", this.Call("do=search&index=panels&escape=false&q=panel:basil")[0]);
+        }
+
+        [Fact]
         public void AClientsIndexEventAddsAndDeletes()
         {
             this.Call("do=event&index=events&command=Update" + this.Urls("Default.aspx") + Notes("~/c.aspx|seedling c|" + One));
@@ -107,6 +138,15 @@ namespace Telerik.Search.Tests
             Assert.Equal(2, page.Length - 1);
             Assert.Single(this.Call("do=search&index=paging&q=seedling&start=4&max=2").Skip(1));
             Assert.Equal(5, this.Call("do=search&index=paging&q=seedling&start=0&max=0").Length - 1);
+        }
+
+        [Fact]
+        public void ConcurrentFirstSearchesOfAnIndexAllAnswer()
+        {
+            this.Call("do=content&index=crowd" + Notes("~/c1.aspx|seedling one|" + One));
+            string[] totals = Enumerable.Range(0, 8).AsParallel().WithDegreeOfParallelism(8)
+                .Select(i => this.Call("do=search&index=crowd&q=seedling")[0]).ToArray();
+            Assert.All(totals, total => Assert.Equal("total 1", total));
         }
     }
 }

@@ -62,6 +62,21 @@ namespace Telerik.Search.Tests
         }
 
         [Fact]
+        public void EditKeepsTheSettingsOfASourceWhenAnotherIsRemoved()
+        {
+            var panel = new ControlPanel(this.site);
+            panel.Create("Herbs", new[] { "DocumentIndex", "Pages" });
+
+            panel.Press("Edit", "Herbs");
+            panel.Browser.ClickLink("Remove this source", 1, "indexDocs", "on");
+            panel.Browser.Click("Save");
+
+            string row = panel.Row("Herbs");
+            Assert.Contains("DocumentIndex: Index documents: True", row);
+            Assert.DoesNotContain("Pages:", row);
+        }
+
+        [Fact]
         public void DeleteRemovesTheRecordAndTheFolder()
         {
             var panel = new ControlPanel(this.site);

@@ -1,7 +1,9 @@
 <%@ Page Language="C#" %>
 <%@ Import Namespace="System.Collections.Generic" %>
+<%@ Import Namespace="System.IO" %>
 <%@ Import Namespace="System.Linq" %>
 <%@ Import Namespace="Telerik.Framework.Search" %>
+<%@ Import Namespace="Telerik.Search.Common" %>
 <%@ Import Namespace="Telerik.Search.Engine" %>
 <script runat="server">
     // A caller of the module's API, as another module of the host would be; the tests put it into
@@ -26,9 +28,20 @@
         public event EventHandler<IndexEventArgs> Index;
         public EventClient() { Last = this; }
         public void Initialize(IDictionary<string, string> settings) { }
-        public string[] GetUrlsToIndex() { return new string[0]; }
+        public string[] GetUrlsToIndex() { return null; }
         public IIndexerInfo[] GetContentToIndex() { return null; }
         public void Raise(IndexEventArgs e) { this.Index(this, e); }
+    }
+
+    /// <summary>A service of the index with one EventClient, registered as another module would.</summary>
+    IndexingService EventService(string index)
+    {
+        var clientInfo = new Telerik.Search.ServiceClientInfo { Name = "EventClient" };
+        clientInfo.ClientType = typeof(EventClient);
+        IndexingManager.ServiceClients["EventClient"] = clientInfo;
+        var serviceInfo = new Telerik.Search.IndexingServiceInfo { Name = index };
+        serviceInfo.ServiceClients.Add(new Telerik.Search.ServiceClientInfo { Name = "EventClient" });
+        return new IndexingService(serviceInfo);
     }
 
     string[] Values(string name)
@@ -69,13 +82,17 @@
                 field.FilterTag = Request.QueryString["tag"];
                 IndexingManager.AddIndexingFields(index, new List<IndexFieldDetails> { field });
                 break;
+            case "service":
+                IndexingManager.StartIndexing(EventService(index), true);
+                break;
+            case "hold":
+                // Another application holds the index's lock for a second, as during its own run.
+                var held = new FileStream(PathUtil.GetIndexPhysicalPath(index) + "/../syncFile.sync", FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
+                System.Threading.ThreadPool.QueueUserWorkItem(state => { System.Threading.Thread.Sleep(1000); held.Close(); File.Delete(held.Name); });
+                IndexingManager.StartIndexing(index, Notes(), true);
+                break;
             case "event":
-                var clientInfo = new Telerik.Search.ServiceClientInfo { Name = "EventClient" };
-                clientInfo.ClientType = typeof(EventClient);
-                IndexingManager.ServiceClients["EventClient"] = clientInfo;
-                var serviceInfo = new Telerik.Search.IndexingServiceInfo { Name = index };
-                serviceInfo.ServiceClients.Add(new Telerik.Search.ServiceClientInfo { Name = "EventClient" });
-                new IndexingService(serviceInfo);
+                EventService(index);
                 EventClient.Last.Raise(new IndexEventArgs
                 {
                     CommandName = Request.QueryString["command"],
