@@ -66,7 +66,7 @@ namespace Telerik.Search.Engine
                         return;
                     }
 
-                    if (LockStream == null && !IsHeld(lockFileName))
+                    if (!IsHeld(lockFileName))
                     {
                         // In that case the index files are deleted and the lock is cleared, and
                         // the next attempt recreates the lock.

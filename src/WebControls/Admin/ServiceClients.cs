@@ -452,12 +452,14 @@ namespace Telerik.Search.WebControls.Admin
                 }
                 else
                 {
+                    Guid savedId = new Guid(container.ID.Replace("_", "-"));
                     foreach (IServiceClientInfo info in service.ServiceClients)
                     {
-                        if (info.ID == new Guid(container.ID.Replace("_", "-")))
+                        if (info.ID == savedId)
                         {
                             foreach (KeyValuePair<string, string> pair in control.GetSettings())
                                 info.Settings[pair.Key] = pair.Value;
+                            break;
                         }
                     }
                 }
