@@ -36,7 +36,7 @@ namespace Telerik.Search
         public abstract string GetVariable(string name);
         public abstract string GetVariable(string name, bool global);
         public abstract void SetVariable(string name, string value);
-        public abstract void SetVariable(string name, string value, bool globa);
+        public abstract void SetVariable(string name, string value, bool global);
         public abstract Telerik.Framework.Search.IIndexingServiceInfo CreateService(string name, string description);
         public abstract void SaveService(Telerik.Framework.Search.IIndexingServiceInfo service);
         public abstract void DeleteService(Guid id);

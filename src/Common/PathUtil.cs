@@ -41,9 +41,9 @@ namespace Telerik.Search.Common
         /// Needs a live HttpContext, because the path is mapped through the current request's
         /// Server.
         /// </summary>
-        public static string GetIndexPhysicalPath(string Provider)
+        public static string GetIndexPhysicalPath(string provider)
         {
-            string indexVirtualPath = GetIndexVirtualPath(Provider);
+            string indexVirtualPath = GetIndexVirtualPath(provider);
             return System.Web.HttpContext.Current.Server.MapPath(indexVirtualPath);
         }
     }

@@ -31,7 +31,7 @@ namespace Telerik.Search.Engine
         /// </summary>
         private static object syncLock = new object();
         private static string userAgent = "Sitefinity Crawler " + typeof(Crawler).Assembly.GetName().Version;
-        private static Regex culterRegex;
+        private static Regex cultureRegex;
 
         #region Static Methods
         /// <summary>
@@ -123,9 +123,9 @@ namespace Telerik.Search.Engine
         /// <returns>An instance of the index writer.</returns>
         public static IndexWriter GetIndexWriter(string indexName, bool createIndex)
         {
-            var provider = new IndexDataManager();
+            var dataManager = new IndexDataManager();
             IndexWriter writer = new IndexWriter(PathUtil.GetIndexPhysicalPath(indexName), new StandardAnalyzer(), createIndex);
-            writer.SetUseCompoundFile(provider.Provider.UseCompoundIndexFile);
+            writer.SetUseCompoundFile(dataManager.Provider.UseCompoundIndexFile);
 
             return writer;
         }
@@ -161,7 +161,7 @@ namespace Telerik.Search.Engine
 
         internal static string UnresolveIndexPath(string path, out CultureInfo culture)
         {
-            var m = CulterRegex.Match(path);
+            var m = CultureRegex.Match(path);
 
             if (m.Success)
             {
@@ -174,13 +174,13 @@ namespace Telerik.Search.Engine
             return path;
         }
 
-        private static Regex CulterRegex
+        private static Regex CultureRegex
         {
             get
             {
-                if (culterRegex == null)
-                    culterRegex = new Regex(@"^{(\S+)}(.*)", RegexOptions.Compiled);
-                return culterRegex;
+                if (cultureRegex == null)
+                    cultureRegex = new Regex(@"^{(\S+)}(.*)", RegexOptions.Compiled);
+                return cultureRegex;
             }
         }
 

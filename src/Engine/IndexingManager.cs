@@ -176,11 +176,11 @@ namespace Telerik.Search.Engine
         /// <summary>
         /// Adds custom fields which need to be indexed.
         /// </summary>
-        /// <param name="Provider">The service name.</param>
+        /// <param name="provider">The service name.</param>
         /// <param name="fieldDetails">List of field details.</param>
-        public static void AddIndexingFields(string Provider, System.Collections.Generic.List<IndexFieldDetails> fieldDetails)
+        public static void AddIndexingFields(string provider, System.Collections.Generic.List<IndexFieldDetails> fieldDetails)
         {
-            IndexFieldsProvider fieldProvider = new IndexFieldsProvider(Provider);
+            IndexFieldsProvider fieldProvider = new IndexFieldsProvider(provider);
             fieldProvider.FieldsDetails.AddRange(fieldDetails);
             fieldProvider.Save();
         }

@@ -16,7 +16,7 @@ namespace Telerik.Search.Engine
     {
         private List<IIndexingServiceClient> clients = new List<IIndexingServiceClient>();
         private string name;
-        private string patten;
+        private string pattern;
         private bool editable;
 
         public bool Editable
@@ -32,8 +32,8 @@ namespace Telerik.Search.Engine
 
         public string SearchPattern
         {
-            get { return patten; }
-            set { patten = value; }
+            get { return pattern; }
+            set { pattern = value; }
         }
    
         public System.Collections.IList ServiceClients
@@ -77,13 +77,13 @@ namespace Telerik.Search.Engine
 
             foreach (IIndexingServiceClient client in clients)
             {
-                IIndexerInfo[] urls = client.GetContentToIndex();
+                IIndexerInfo[] content = client.GetContentToIndex();
 
-                if (urls != null)
+                if (content != null)
                 {
-                    for (int i = 0; i < urls.Length; i++)
+                    for (int i = 0; i < content.Length; i++)
                     {
-                        list.AddLast(urls[i]);
+                        list.AddLast(content[i]);
                     }
                 }
             }
@@ -103,7 +103,7 @@ namespace Telerik.Search.Engine
         {
             this.editable = !(settings is ConfigurationElement);
             this.name = settings.Name;
-            this.patten = settings.SearchPattern;
+            this.pattern = settings.SearchPattern;
             IServiceClientInfo clientContext;
             IIndexingServiceClient client;
 

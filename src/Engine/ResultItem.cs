@@ -6,7 +6,7 @@ namespace Telerik.Search.Engine
     public class ResultItem
     {
         private string title;
-        private string snipet;
+        private string snippet;
         private string url;
         private float score;
 
@@ -18,8 +18,8 @@ namespace Telerik.Search.Engine
 
         public string Snippet
         {
-            get { return snipet; }
-            set { snipet = value; }
+            get { return snippet; }
+            set { snippet = value; }
         }
 
         public string Url

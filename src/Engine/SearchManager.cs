@@ -34,11 +34,11 @@ namespace Telerik.Search.Engine
         /// Gets the indexing statistics for all indexes.
         /// </summary>
         /// <returns></returns>
-        public static IndexingStatistics GetIndexingStatistics(string Provider)
+        public static IndexingStatistics GetIndexingStatistics(string provider)
         {
-            SearchManager.EnsureDirectoriesExist(Provider);
-            IndexingStatistics statisitcs = new IndexingStatistics();
-            IndexReader reader = IndexReader.Open(PathUtil.GetIndexPhysicalPath(Provider));
+            SearchManager.EnsureDirectoriesExist(provider);
+            IndexingStatistics statistics = new IndexingStatistics();
+            IndexReader reader = IndexReader.Open(PathUtil.GetIndexPhysicalPath(provider));
             try
             {
                 TermEnum terms = reader.Terms();
@@ -46,34 +46,34 @@ namespace Telerik.Search.Engine
                 {
                     // Every distinct term across all fields is counted, so the cost grows with the
                     // size of the index.
-                    statisitcs.IndexedTermsCount++;
+                    statistics.IndexedTermsCount++;
                 }
                 terms.Close();
                 // LastModified returns a tick count, so it is wrapped in a DateTime rather than read
                 // as a timestamp.
-                statisitcs.LastIndexedDate = new DateTime(IndexReader.LastModified(PathUtil.GetIndexPhysicalPath(Provider)));
+                statistics.LastIndexedDate = new DateTime(IndexReader.LastModified(PathUtil.GetIndexPhysicalPath(provider)));
                 // MaxDoc includes deleted documents that have not been merged away yet, so this count
                 // can exceed the live document count.
-                statisitcs.SpideredPagesCount = reader.MaxDoc();
+                statistics.SpideredPagesCount = reader.MaxDoc();
             }
             finally
             {
                 reader.Close();
             }
-            return statisitcs;
+            return statistics;
         }
 
         /// <summary>
         /// Creates the index directories.
         /// </summary>
-        /// <param name="IndexingService">Indexing service</param>
-        public static void EnsureDirectoriesExist(string IndexingService)
+        /// <param name="indexingService">Indexing service</param>
+        public static void EnsureDirectoriesExist(string indexingService)
         {
             // Creating a writer with create set to true and closing it leaves a valid empty index,
             // so later readers and searchers do not fail on a missing directory.
-            if (!Directory.Exists(PathUtil.GetIndexPhysicalPath(IndexingService)))
+            if (!Directory.Exists(PathUtil.GetIndexPhysicalPath(indexingService)))
             {
-                IndexWriter writer = Crawler.GetIndexWriter(IndexingService, true);
+                IndexWriter writer = Crawler.GetIndexWriter(indexingService, true);
                 writer.Optimize();
                 writer.Close();
             }
@@ -82,7 +82,7 @@ namespace Telerik.Search.Engine
         /// <summary>
         /// Performs a search on given index name.
         /// </summary>
-        /// <param name="query">Input, part of words or Lucene full search text.</param>
+        /// <param name="searchQuery">Input, part of words or Lucene full search text.</param>
         /// <param name="indexName">The index name.</param>
         /// <returns></returns>
         public static IList<ResultItem> Search(string searchQuery, string indexName)
@@ -96,7 +96,7 @@ namespace Telerik.Search.Engine
         /// <summary>
         /// Performs a search on given index name.
         /// </summary>
-        /// <param name="query">Input, part of words or Lucene full search text.</param>
+        /// <param name="searchQuery">Input, part of words or Lucene full search text.</param>
         /// <param name="indexName">The index name.</param>
         /// <returns>IList with <see cref="ResultItem"/></returns>
         public static IList<ResultItem> Search(string searchQuery, string indexName, int startIndex, int max, string mode, out int totalItems)
@@ -107,11 +107,11 @@ namespace Telerik.Search.Engine
         /// <summary>
         /// Performs a search on given index name.
         /// </summary>
-        /// <param name="query">Input, part of words or Lucene full search text.</param>
+        /// <param name="searchQuery">Input, part of words or Lucene full search text.</param>
         /// <param name="indexName">The index name.</param>
         /// <param name="startIndex">Start from.</param>
-        /// <param name="maxItems">Maximum items to return.</param>
-        /// <param name="mode">The search mode.For exmaple, "AnyWord".</param>
+        /// <param name="max">Maximum items to return.</param>
+        /// <param name="mode">The search mode. For example, "AnyWord".</param>
         /// <param name="escapeChars">Determines if the search query should be escaped before executing the search.</param>
         /// <param name="totalItems">The total found items.</param>
         /// <returns></returns>
@@ -234,14 +234,14 @@ namespace Telerik.Search.Engine
             return results;
         }
 
-        private static string ResolveUrl(string p)
+        private static string ResolveUrl(string path)
         {
             // A path that starts with "/" is used as it stands; any other path may carry a
             // "{culture}" prefix that must be unpacked first.
-            if (p.StartsWith("/"))
-                return p;
+            if (path.StartsWith("/"))
+                return path;
             CultureInfo culture = null;
-            string relativeUrl = Crawler.UnresolveIndexPath(p, out culture);
+            string relativeUrl = Crawler.UnresolveIndexPath(path, out culture);
 
             // If a language service is registered, it localises the resolved URL for the culture
             // taken from the path.

@@ -7,7 +7,7 @@ using Telerik.Utilities;
 namespace Telerik.Search.Engine
 {
     /// <summary>
-    /// Locks the indexing synchronization amongh all apps which use indexer's API.
+    /// Locks the indexing synchronization among all apps which use indexer's API.
     /// </summary>
     public static class SyncManager
     {

@@ -88,7 +88,7 @@ namespace Telerik.Search.Test
         }
 
         /// <summary>
-        /// Sets the passed dictionaty object as the control settings data source
+        /// Sets the passed dictionary object as the control settings data source
         /// </summary>
         /// <param name="indexSettings"></param>
         public void InitSettings(IDictionary<string, string> indexSettings)
@@ -97,7 +97,7 @@ namespace Telerik.Search.Test
         }
 
         /// <summary>
-        /// This template is used manly for design time and is loaded as a default template when the loading of the specified template fails.
+        /// This template is used mainly for design time and is loaded as a default template when the loading of the specified template fails.
         /// </summary>
         protected class DefaultTemplate : ITemplate
         {

@@ -78,11 +78,11 @@ namespace Telerik.Search.Test
         {
             get
             {
-                object x = this.ViewState["TemplatePath"];
-                if (x == null)
+                object templatePath = this.ViewState["TemplatePath"];
+                if (templatePath == null)
                     return "~/Sitefinity/Admin/ControlTemplates/Pages/DocsSearchViewControl.ascx";
 
-                return (string)x;
+                return (string)templatePath;
             }
             set
             {

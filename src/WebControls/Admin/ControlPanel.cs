@@ -348,9 +348,9 @@ namespace Telerik.Search.WebControls.Admin
         {
             get
             {
-                object x = this.ViewState["layoutTemplatePath"];
-                if (x != null)
-                    return (string)x;
+                object templatePath = this.ViewState["layoutTemplatePath"];
+                if (templatePath != null)
+                    return (string)templatePath;
 
                 // When no path is set in ViewState, the default provider's configured template is
                 // used.
@@ -388,9 +388,9 @@ namespace Telerik.Search.WebControls.Admin
         {
             get
             {
-                object x = this.ViewState["editInsertTemplatePath"];
-                if (x != null)
-                    return (string)x;
+                object templatePath = this.ViewState["editInsertTemplatePath"];
+                if (templatePath != null)
+                    return (string)templatePath;
 
                 // When no path is set in ViewState, the default provider's configured template is
                 // used.
@@ -463,12 +463,12 @@ namespace Telerik.Search.WebControls.Admin
                 // Create mode always starts from an empty ID, so a Save inserts a new index rather
                 // than updating one.
                 this.serviceId = Guid.Empty;
-                LoadIndexDetailsemplate();
+                LoadIndexDetailsTemplate();
                 this.title = Messages.ModuleTitle + " > " + Messages.CreateNewIndexTitle;
             }
             else if (this.displayMode == DisplayModes.Edit)
             {
-                LoadIndexDetailsemplate();
+                LoadIndexDetailsTemplate();
                 // An Edit request relies on serviceId having been restored from control state or
                 // set by Service_Command.
                 this.title = Messages.ModuleTitle + " > " + this.dataManager.GetService(this.serviceId).Name;
@@ -522,7 +522,7 @@ namespace Telerik.Search.WebControls.Admin
             this.mainCnt.Indexes.DataBind();
         }
 
-        private void LoadIndexDetailsemplate()
+        private void LoadIndexDetailsTemplate()
         {
             this.detailCnt = new IndexDetailsContainer(this);
             this.EditInsertTemplate.InstantiateIn(this.detailCnt);
@@ -589,7 +589,7 @@ namespace Telerik.Search.WebControls.Admin
             {
                 case "Save":
                     {
-                        // The argument is the GUID string set in LoadIndexDetailsemplate.
+                        // The argument is the GUID string set in LoadIndexDetailsTemplate.
                         Guid _serviceId = new Guid((string)e.CommandArgument);
                         string serviceName = detailCnt.NameTextBox.Text.Trim();
 
@@ -796,8 +796,8 @@ namespace Telerik.Search.WebControls.Admin
                     }
                 }
 
-                PlaceHolder _viewSettingsControl = (PlaceHolder)e.Item.FindControl("viewSettingsControl");
-                if (_viewSettingsControl != null)
+                PlaceHolder viewSettingsControl = (PlaceHolder)e.Item.FindControl("viewSettingsControl");
+                if (viewSettingsControl != null)
                 {
                     Control control;
                     // A path ending in ".ascx" is loaded as a user control; anything else is
@@ -811,7 +811,7 @@ namespace Telerik.Search.WebControls.Admin
                     }
 
                     ((ISearchViewControl)control).InitializeSettings(info.Settings);
-                    _viewSettingsControl.Controls.Add(control);
+                    viewSettingsControl.Controls.Add(control);
                 }
             }
 
