@@ -17,7 +17,6 @@ namespace Telerik.Search.Engine
     public class BaseIndexer
     {
         IndexWriter writer;
-        string patterns;
 
         private string provider;
         private string directory;
@@ -120,10 +119,6 @@ namespace Telerik.Search.Engine
                     reader.DeleteDocuments(new Term("path", path));
                 }
             }
-            catch
-            {
-                throw;
-            }
             finally
             {
                 reader.Close();
@@ -146,10 +141,6 @@ namespace Telerik.Search.Engine
                 {
                     reader.DeleteDocuments(new Term("guid", id.ToString()));
                 }
-            }
-            catch
-            {
-                throw;
             }
             finally
             {
@@ -179,12 +170,10 @@ namespace Telerik.Search.Engine
 
             field.SetBoost(ifd.Weight);
 
-            Field[] f = new Field[]
+            return new Field[]
             {
                 field
             };
-
-            return f;
         }
 
         /// <summary>

@@ -26,8 +26,6 @@ namespace Telerik.Search.Engine
     /// </summary>
     public sealed class SearchManager
     {
-         private object syncRoot = new object();
-
         public const string SEARCH_RESULTS_SEPARATOR = " <strong>...</strong> ";
 
         /// <summary>
@@ -286,12 +284,6 @@ namespace Telerik.Search.Engine
                                 names.Add(indexField.FieldName);
                             }
                         }
-                    }
-                    catch (Exception)
-                    {
-                        // A field list that cannot be read fails the search, rather than leaving
-                        // its fields out.
-                        throw;
                     }
                     finally
                     {

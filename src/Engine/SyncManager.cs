@@ -62,7 +62,7 @@ namespace Telerik.Search.Engine
                     // application holds open, is treated as left over from a dead holder.
                     if (!File.Exists(lockFileName) && LockStream == null)
                     {
-                        LockStream = new FileStream(PathUtil.GetIndexPhysicalPath(provider) + "\\..\\syncFile.sync", FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
+                        LockStream = new FileStream(lockFileName, FileMode.CreateNew, FileAccess.ReadWrite, FileShare.None);
                         return;
                     }
 

@@ -43,8 +43,6 @@ namespace Telerik.Search.WebControls.Admin
         {
             void ITemplate.InstantiateIn(Control container)
             {
-                HtmlTable layoutTable = new HtmlTable();
-
                 Label lblTitle = new Label();
                 lblTitle.Text = Messages.ControlPanel_lblTitle_Text;
                 container.Controls.Add(lblTitle);
@@ -150,8 +148,6 @@ namespace Telerik.Search.WebControls.Admin
         {
             void ITemplate.InstantiateIn(Control container)
             {
-                HtmlTable layoutTable = new HtmlTable();
-
                 Label lblTitle = new Label();
                 lblTitle.Text = Messages.ControlPanel_lblTitle_Text;
                 container.Controls.Add(lblTitle);
@@ -327,7 +323,7 @@ namespace Telerik.Search.WebControls.Admin
         /// </summary>
         /// <returns>An <see cref="T:System.Web.UI.ITemplate"/> that defines the layout to which the data-bound controls are added.</returns>
         [TemplateContainer(typeof(ControlPanel), BindingDirection.OneWay)]
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         [Browsable(false)]
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public virtual ITemplate LayoutTemplate
@@ -367,7 +363,7 @@ namespace Telerik.Search.WebControls.Admin
         /// </summary>
         /// <returns>An <see cref="T:System.Web.UI.ITemplate"/> that defines the layout to which the data-bound controls are added.</returns>
         [TemplateContainer(typeof(ControlPanel), BindingDirection.OneWay)]
-        [DefaultValue((string)null)]
+        [DefaultValue(null)]
         [Browsable(false)]
         [PersistenceMode(PersistenceMode.InnerProperty)]
         public virtual ITemplate EditInsertTemplate
@@ -635,7 +631,7 @@ namespace Telerik.Search.WebControls.Admin
                         {
                             foreach (Guid id in detailCnt.Sources.RemovedClients)
                             {
-                                dataManager.DeleteClient(id); ;
+                                dataManager.DeleteClient(id);
                             }
                         }
 
