@@ -12,15 +12,13 @@ namespace Telerik.Search.Configuration
     /// </summary>
     public class ServiceClientElement : ConfigurationElement, IServiceClientInfo
     {
-        // Methods
         public ServiceClientElement() { }
 
         public ServiceClientElement(string name)
         {
-            this.Name =  name;
+            this.Name = name;
         }
 
-                // Properties
         [ConfigurationProperty("name", DefaultValue = "", IsRequired = true, IsKey = true)]
         public string Name
         {
