@@ -84,25 +84,17 @@ namespace Telerik.Search.Engine
                         IndexContent(provider, data, appendToIndex, indexers);
                     }
                 }
-                catch
+                finally
                 {
-                    // A run that fails still closes the indexers it opened, so their writers are
-                    // released.
+                    // The indexers are closed whether the run ends or fails, so their writers are
+                    // always released.
                     foreach (var item in indexers.Values)
                     {
                         item.Close();
                     }
-                    throw;
                 }
 
-                if (indexers.Values.Count > 0)
-                {
-                    foreach (var item in indexers.Values)
-                    {
-                        item.Close();
-                    }
-                }
-                else
+                if (indexers.Values.Count == 0)
                 {
                     // A full rebuild with nothing to index still recreates the index, which leaves
                     // it empty.
